@@ -1,0 +1,22 @@
+namespace Sony.SDScanUtility
+{
+    public static class Extensions
+    {
+        public static void Fill<T>(this T[] source, T value, int length = 0)
+        {
+            int pos = length;
+            // Zero selects the whole array; a negative length fills nothing.
+            if (pos == 0)
+            {
+                pos = source.Length;
+            }
+
+            // A length above source.Length throws IndexOutOfRangeException once the existing slots
+            // are filled.
+            for (int i = 0; i < pos; i++)
+            {
+                source[i] = value;
+            }
+        }
+    }
+}
