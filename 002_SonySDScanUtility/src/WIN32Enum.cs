@@ -54,6 +54,17 @@ namespace Sony.SDScanUtility
         /// Data1領域コマンドIDオフセット
         /// </summary>
         public const int Data1OffsetCommandID = 8;
+
+        /// <summary>
+        /// Data1領域ドライブレターオフセット(ASCII 1byte 例:'E')
+        /// </summary>
+        public const int Data1OffsetDrive = 16;
+
+        /// <summary>
+        /// サービスのカスタムコマンド(ドライブチェック)
+        /// </summary>
+        /// <Remarks>Windowsのカスタムコマンドは128～255です。</Remarks>
+        public const int CustomCommandDriveCheck = 128;
     }
 
     /// <summary>
@@ -148,6 +159,26 @@ namespace Sony.SDScanUtility
         /// キャラクタコードData3領域オフセット
         /// </summary>
         public const int Data3OffsetCode = 0x8;
+
+        /// <summary>
+        /// Win32エラーコード(UInt32)Data3領域オフセット
+        /// </summary>
+        public const int Data3OffsetWin32Error = 0x4;
+
+        /// <summary>
+        /// 応答待ちの結果コード。Optionは要求前にData3領域をこの値で埋め、Helperが上書きするまで待ちます。
+        /// </summary>
+        public const byte ResultWaiting = 0xFE;
+
+        /// <summary>
+        /// シグネチャを格納しているページ(物理ドライブ先頭からのページ位置)
+        /// </summary>
+        public const uint SignaturePage = 1;
+
+        /// <summary>
+        /// ページサイズ。シグネチャのページはそのままData4領域の先頭に格納します。
+        /// </summary>
+        public const ushort PageSize = 512;
 
         /// <summary>
         /// キャラクタコードData4領域オフセット

@@ -1,0 +1,116 @@
+extern alias helper;
+
+using System;
+using System.IO.MemoryMappedFiles;
+using System.Reflection;
+using System.ServiceProcess;
+using System.Text;
+using System.Threading;
+using Xunit;
+using Service = helper::Sony.SDScanUtility.SDScanUtilityHelperService;
+
+namespace Sony.SDScanUtility.Tests
+{
+    /// <summary>
+    /// The helper service as Windows (or the tool's stand-in) drives it: a request in the shared memory under the
+    /// mutex, the custom command, the result read back.
+    /// </summary>
+    [Collection("service")]
+    public class HelperServiceTests : IDisposable
+    {
+        private const string MappedFileName = @"Global\SonySDScanUtilityHelperMappedFile";
+        private const string MutexName = @"Global\SonySDScanUtilityHelperMutex";
+        private const int DriveCheck = 128;
+
+        private readonly Service service = new Service();
+
+        public HelperServiceTests()
+        {
+            Call("OnStart", new object[] { new string[0] });
+        }
+
+        public void Dispose()
+        {
+            Call("OnStop");
+        }
+
+        private void Call(string name, params object[] args)
+        {
+            typeof(ServiceBase).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
+        }
+
+        /// <summary>Writes data area 1, runs the command, returns data areas 3 and 4.</summary>
+        private byte[][] Request(ulong version, ulong commandID, char drive, int command = DriveCheck)
+        {
+            using (var mutex = Mutex.OpenExisting(MutexName))
+            using (var file = MemoryMappedFile.OpenExisting(MappedFileName))
+            using (var view = file.CreateViewAccessor())
+            {
+                mutex.WaitOne();
+                view.Write(0, version);
+                view.Write(8, commandID);
+                view.Write(16, (byte)drive);
+                for (int i = 0; i < 4096; i++)
+                {
+                    view.Write(4096 + i, (byte)0xFE);
+                }
+                mutex.ReleaseMutex();
+
+                Call("OnCustomCommand", command);
+
+                var result = new byte[4096];
+                var data = new byte[4096];
+                view.ReadArray(4096, result, 0, result.Length);
+                view.ReadArray(8192, data, 0, data.Length);
+                return new[] { result, data };
+            }
+        }
+
+        [Fact]
+        public void ReadsTheSignatureOfTheCard()
+        {
+            CardImage.Write('S', "SF-G64T", 3, 40, 97);
+
+            byte[][] answer = Request(0, 1, 'S');
+
+            Assert.Equal(0, answer[0][0]);
+            Assert.Equal("SDZ FOR SONY V03", Encoding.ASCII.GetString(answer[0], 8, 16));
+            Assert.Equal("SF-G64T", Encoding.ASCII.GetString(answer[1], 192, 16).TrimEnd('\0'));
+            Assert.Equal(3UL, BitConverter.ToUInt64(answer[1], 16));
+            Assert.Equal(40UL, BitConverter.ToUInt64(answer[1], 24));
+            Assert.Equal(97, answer[1][84]);
+        }
+
+        [Fact]
+        public void ACardWithAnotherCharacterCodeIsNotSupported()
+        {
+            CardImage.Write('T', "OTHER", 1, 1, 100, "SOMETHING ELSE  ");
+
+            Assert.Equal((byte)20, Request(0, 1, 'T')[0][0]);
+        }
+
+        [Fact]
+        public void ADriveWithNoImageGivesTheFailingCallAsReason()
+        {
+            CardImage.Remove('U');
+
+            byte[] result = Request(0, 1, 'U')[0];
+
+            Assert.Equal((byte)1, result[0]);
+            Assert.Equal(2U, BitConverter.ToUInt32(result, 4));
+        }
+
+        [Theory]
+        [InlineData(1UL, 1UL, DriveCheck)]
+        [InlineData(0UL, 2UL, DriveCheck)]
+        [InlineData(0UL, 1UL, 129)]
+        public void UnsupportedVersionCommandIDOrCommandGives255(ulong version, ulong commandID, int command)
+        {
+            CardImage.Write('S', "SF-G64T", 3, 40, 97);
+
+            byte[] result = Request(version, commandID, 'S', command)[0];
+
+            Assert.All(result, b => Assert.Equal(255, b));
+        }
+    }
+}
