@@ -30,5 +30,14 @@ namespace Sony.SDScanUtility
         /// Data1 offset of commands
         /// </summary>
         public const int Data1OffsetCommandID = 8;
+        /// <summary>
+        /// Data1 offset of the drive letter (one ASCII byte, e.g. 'E')
+        /// </summary>
+        public const int Data1OffsetDrive = 16;
+
+        /// <summary>
+        /// Service custom command of the drive check (Windows custom commands are 128 to 255)
+        /// </summary>
+        public const int CustomCommandDriveCheck = 128;
     }
 }

@@ -31,6 +31,15 @@ namespace Sony.SDScanUtility
         /// Character code offset of SD signature
         /// </summary>
         public const int Data3OffsetCode = 8;
+        /// <summary>
+        /// Win32 error (UInt32) offset of SD signature
+        /// </summary>
+        public const int Data3OffsetWin32Error = 4;
+        /// <summary>
+        /// Result code meaning "no answer yet": the tool fills area 3 with it before the request and waits until the
+        /// helper overwrites it
+        /// </summary>
+        public const byte ResultWaiting = 0xFE;
 
         /// <summary>
         /// Character code offset of SDSignatureData

@@ -13,7 +13,7 @@ namespace Sony.SDScanUtility
         {
             Drive = string.Empty;
             Popup = true;
-            AutoUpdate = true;
+            AutoUpdateCheck = true;
         }
 
         [XmlElement("drive")]
@@ -23,6 +23,6 @@ namespace Sony.SDScanUtility
         public bool Popup { set; get; }
 
         [XmlElement("autoupdate")]
-        public bool AutoUpdate { set; get; }
+        public bool AutoUpdateCheck { set; get; }
     }
 }
