@@ -21,14 +21,16 @@ namespace Sony.SDScanUtility
 
                 SettingUtil.LoadSetting();
 
-                HideForm hideForm = new HideForm();
-                HideFormController.Instance.SetHideFormInstance(hideForm);
+                using (HideForm hideForm = new HideForm())
+                {
+                    HideFormController.Instance.SetHideFormInstance(hideForm);
 
-                BackgroundThreadController.Instance.Start();
+                    BackgroundThreadController.Instance.Start();
 
-                Application.Run(hideForm);
+                    Application.Run(hideForm);
 
-                BackgroundThreadController.Instance.Stop();
+                    BackgroundThreadController.Instance.Stop();
+                }
             }
             catch (Exception exp)
             {
