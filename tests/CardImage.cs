@@ -9,6 +9,16 @@ namespace Sony.SDScanUtility.Tests
     /// </summary>
     internal static class CardImage
     {
+        /// <summary>Polls until the condition holds, for at most ten seconds.</summary>
+        public static bool Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            return condition();
+        }
+
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "sdscan-tests-" + Guid.NewGuid().ToString("N"));
 
         static CardImage()
@@ -26,7 +36,17 @@ namespace Sony.SDScanUtility.Tests
             BitConverter.GetBytes(life2).CopyTo(image, 512 + 24);
             image[512 + 84] = spare;
             Encoding.ASCII.GetBytes(product).CopyTo(image, 512 + 192);
-            File.WriteAllBytes(Path.Combine(Folder, letter + ".img"), image);
+
+            // A new image is written beside the folder and moved in whole, so that its arrival is seen complete.
+            string path = Path.Combine(Folder, letter + ".img");
+            if (File.Exists(path))
+            {
+                File.WriteAllBytes(path, image);
+                return;
+            }
+            string temporary = Folder + "-" + letter + ".tmp";
+            File.WriteAllBytes(temporary, image);
+            File.Move(temporary, path);
         }
 
         public static void Remove(char letter)

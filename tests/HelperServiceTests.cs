@@ -15,7 +15,6 @@ namespace Sony.SDScanUtility.Tests
     /// The helper service as Windows (or the tool's stand-in) drives it: a request in the shared memory under the
     /// mutex, the custom command, the result read back.
     /// </summary>
-    [Collection("service")]
     public class HelperServiceTests : IDisposable
     {
         private const string MappedFileName = @"Global\SonySDScanUtilityHelperMappedFile";

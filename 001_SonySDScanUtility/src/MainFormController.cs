@@ -80,8 +80,8 @@ namespace Sony.SDScanUtility
 
         public void CloseMainForm()
         {
-            // Checked before InvokeRequired, which needs an instance to call on.
-            if (MainFormInstance == null)
+            // Checked before InvokeRequired, which needs a live instance to call on (a closed form is disposed).
+            if (MainFormInstance == null || MainFormInstance.IsDisposed)
             {
                 return;
             }
