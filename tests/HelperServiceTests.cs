@@ -68,13 +68,13 @@ namespace Sony.SDScanUtility.Tests
         [Fact]
         public void ReadsTheSignatureOfTheCard()
         {
-            CardImage.Write('S', "SF-G64T", 3, 40, 97);
+            CardImage.Write('S', "CARD-64G", 3, 40, 97);
 
             byte[][] answer = Request(0, 1, 'S');
 
             Assert.Equal(0, answer[0][0]);
             Assert.Equal("SDZ FOR SONY V03", Encoding.ASCII.GetString(answer[0], 8, 16));
-            Assert.Equal("SF-G64T", Encoding.ASCII.GetString(answer[1], 192, 16).TrimEnd('\0'));
+            Assert.Equal("CARD-64G", Encoding.ASCII.GetString(answer[1], 192, 16).TrimEnd('\0'));
             Assert.Equal(3UL, BitConverter.ToUInt64(answer[1], 16));
             Assert.Equal(40UL, BitConverter.ToUInt64(answer[1], 24));
             Assert.Equal(97, answer[1][84]);
@@ -105,7 +105,7 @@ namespace Sony.SDScanUtility.Tests
         [InlineData(0UL, 1UL, 129)]
         public void UnsupportedVersionCommandIDOrCommandGives255(ulong version, ulong commandID, int command)
         {
-            CardImage.Write('S', "SF-G64T", 3, 40, 97);
+            CardImage.Write('S', "CARD-64G", 3, 40, 97);
 
             byte[] result = Request(version, commandID, 'S', command)[0];
 

@@ -37,7 +37,7 @@ namespace Sony.SDScanUtility.Tests
         public void TheLifeBandFollowsTheLeastRemainingLife(ulong life1, ulong life2, int spare, string status, int remaining)
         {
             byte[] signature = new byte[4096];
-            Encoding.ASCII.GetBytes("SF-G64T").CopyTo(signature, 192);
+            Encoding.ASCII.GetBytes("CARD-64G").CopyTo(signature, 192);
             BitConverter.GetBytes(life1).CopyTo(signature, 16);
             BitConverter.GetBytes(life2).CopyTo(signature, 24);
             signature[84] = (byte)spare;
@@ -45,7 +45,7 @@ namespace Sony.SDScanUtility.Tests
 
             MediaInformationResource resource = MediaInformationUtil.CreateResource(data, false);
 
-            Assert.Equal("SF-G64T", resource.ModelName);
+            Assert.Equal("CARD-64G", resource.ModelName);
             Assert.Equal(string.Format(Strings.ResourceManager.GetString(status), remaining), resource.StatusMessage);
         }
 

@@ -64,12 +64,12 @@ namespace Sony.SDScanUtility.Tests
         [Fact]
         public void StartShowsTheCardsModelNameAndLifeStatus()
         {
-            CardImage.Write('V', "SF-G64T", 10, 20, 95);
+            CardImage.Write('V', "CARD-64G", 10, 20, 95);
             program.OpenWindow("V");
 
             program.Click("StartButton");
 
-            Assert.Equal("SF-G64T", Text("ModelNameTextLabel"));
+            Assert.Equal("CARD-64G", Text("ModelNameTextLabel"));
             Assert.Equal(string.Format(Strings.Status_Good, 80), Text("MediaStatusRichTextBox"));
         }
 
@@ -106,8 +106,8 @@ namespace Sony.SDScanUtility.Tests
             program.Click("CloseButton");
             CardImage.Remove('W');
 
-            CardImage.Write('W', "SF-G32", 70, 30, 90);
-            Assert.True(CardImage.Until(() => Shown.ModelName == "SF-G32"));
+            CardImage.Write('W', "CARD-32G", 70, 30, 90);
+            Assert.True(CardImage.Until(() => Shown.ModelName == "CARD-32G"));
             Assert.Equal(string.Format(Strings.Status_Caution, 30), Shown.StatusMessage);
 
             CardImage.Remove('W');
@@ -139,7 +139,7 @@ namespace Sony.SDScanUtility.Tests
         [Fact]
         public void DoCancelEndsAReadThatIsWaitingForTheHelper()
         {
-            CardImage.Write('C', "SF-G64T", 10, 20, 95);
+            CardImage.Write('C', "CARD-64G", 10, 20, 95);
             using (Mutex mutex = Mutex.OpenExisting(@"Global\SonySDScanUtilityHelperMutex"))
             {
                 mutex.WaitOne();
