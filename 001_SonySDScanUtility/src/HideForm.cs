@@ -58,7 +58,6 @@ namespace Sony.SDScanUtility
             TaskTrayIcon.Icon = Resources.TaskTray_NotInserted;
             TaskTrayIcon.Text = MultilingualResource.MultilingualResource.ApplicationName;
             TaskTrayIcon.Click += new EventHandler(TaskTrayIcon_Click);
-            TaskTrayIcon.BalloonTipClicked += new EventHandler(TaskTrayIcon_Click);
             TaskTrayIcon.Visible = true;
 
             // 他スレッドからInvokeできるように、表示しなくてもハンドルを作る
