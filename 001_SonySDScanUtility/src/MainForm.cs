@@ -296,10 +296,11 @@ namespace Sony.SDScanUtility
         {
             try
             {
-                AboutDlg dlg = new AboutDlg();
-
-                dlg.StartPosition = FormStartPosition.CenterParent;
-                dlg.ShowDialog(this);
+                using (AboutDlg dlg = new AboutDlg())
+                {
+                    dlg.StartPosition = FormStartPosition.CenterParent;
+                    dlg.ShowDialog(this);
+                }
             }
             catch (Exception exp)
             {
@@ -425,8 +426,8 @@ namespace Sony.SDScanUtility
             }
             else
             {
-                DriveNameLabel.Top = y + (ModelNameLabel.Height - DriveNameLabel.Height) / 2;
-                DriveListComboBox.Top = y + (ModelNameLabel.Height - DriveListComboBox.Height) / 2;
+                DriveNameLabel.Top = y + (ModelNameTextLabel.Height - DriveNameLabel.Height) / 2;
+                DriveListComboBox.Top = y + (ModelNameTextLabel.Height - DriveListComboBox.Height) / 2;
                 ModelNameLabel.Top = y + (ModelNameTextLabel.Height - ModelNameLabel.Height) / 2;
                 ModelNameTextLabel.Top = y;
 
@@ -711,6 +712,8 @@ namespace Sony.SDScanUtility
                         isTaget = true;
                         var info3 = new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive);
                         DriveListComboBox.Items.Add(info3);
+                        selectedIndex = index;
+                        index++;
                     }
                 }
 
