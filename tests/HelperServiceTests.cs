@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using Xunit;
 using Service = helper::Sony.SDScanUtility.SDScanUtilityHelperService;
+using MemoryMappedFileLib = helper::Sony.SDScanUtility.MemoryMappedFileLib;
 
 namespace Sony.SDScanUtility.Tests
 {
@@ -51,7 +52,7 @@ namespace Sony.SDScanUtility.Tests
                 view.Write(16, (byte)drive);
                 for (int i = 0; i < 4096; i++)
                 {
-                    view.Write(4096 + i, (byte)0xFE);
+                    view.Write(8192 + i, (byte)0xFE);
                 }
                 mutex.ReleaseMutex();
 
@@ -59,8 +60,8 @@ namespace Sony.SDScanUtility.Tests
 
                 var result = new byte[4096];
                 var data = new byte[4096];
-                view.ReadArray(4096, result, 0, result.Length);
-                view.ReadArray(8192, data, 0, data.Length);
+                view.ReadArray(8192, result, 0, result.Length);
+                view.ReadArray(12288, data, 0, data.Length);
                 return new[] { result, data };
             }
         }
@@ -111,5 +112,23 @@ namespace Sony.SDScanUtility.Tests
 
             Assert.All(result, b => Assert.Equal(255, b));
         }
+
+        [Fact]
+        public void EachDataAreaKeepsItsOwnBytes()
+        {
+            var lib = new MemoryMappedFileLib();
+            for (int area = 0; area < 4; area++)
+            {
+                lib.MMFDataList[area].Fill((byte)(area + 1));
+            }
+            lib.SetMemoryMappedFileData();
+            lib.GetMemoryMappedFileData();
+
+            for (int area = 0; area < 4; area++)
+            {
+                Assert.All(lib.MMFDataList[area], b => Assert.Equal(area + 1, b));
+            }
+        }
+
     }
 }

@@ -3,8 +3,8 @@ using Sony.SDScanUtility;
 namespace Sony.SDScanUtility
 {
     /// <summary>
-    /// Every area reserves 4096 bytes, so DataAreaTotalSize is 16384, area 3 starts at 0 + 4096 =
-    /// 4096 and area 4 at 8192. The tool and the helper service must use the same layout, so
+    /// Every area reserves 4096 bytes, so DataAreaTotalSize is 16384, area 2 starts at 4096,
+    /// area 3 at 8192 and area 4 at 12288. The tool and the helper service must use the same layout, so
     /// changing DataAreaSize moves every offset and the total on both sides.
     /// </summary>
     class MemoryMappedFileConfig
@@ -42,14 +42,14 @@ namespace Sony.SDScanUtility
         /// <summary>
         /// Data area 2 offset
         /// </summary>
-        public const int DataArea2Offset = 0;
+        public const int DataArea2Offset = DataArea1Offset + DataArea1Size;
         /// <summary>
         /// Data area 3 offset
         /// </summary>
-        public const int DataArea3Offset = DataArea2Offset + DataArea3Size;
+        public const int DataArea3Offset = DataArea2Offset + DataArea2Size;
         /// <summary>
         /// Data area 4 offset
         /// </summary>
-        public const int DataArea4Offset = DataArea3Offset + DataArea4Size;
+        public const int DataArea4Offset = DataArea3Offset + DataArea3Size;
     }
 }

@@ -111,12 +111,12 @@ namespace Sony.SDScanUtility
         /// <summary>
         /// データ2オフセット
         /// </summary>
-        public const int DataArea2Offset = 0;
+        public const int DataArea2Offset = DataArea1Offset + DataArea1Size;
 
         /// <summary>
         /// データ3オフセット
         /// </summary>
-        public const int DataArea3Offset = DataArea1Offset + DataArea1Size;
+        public const int DataArea3Offset = DataArea2Offset + DataArea2Size;
 
         /// <summary>
         /// データ4オフセット
