@@ -1,6 +1,7 @@
 extern alias helper;
 
 using System;
+using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Reflection;
 using System.ServiceProcess;
@@ -9,6 +10,7 @@ using System.Threading;
 using Xunit;
 using Service = helper::Sony.SDScanUtility.SDScanUtilityHelperService;
 using MemoryMappedFileLib = helper::Sony.SDScanUtility.MemoryMappedFileLib;
+using TraceLib = helper::Sony.SDScanUtility.TraceLib;
 
 namespace Sony.SDScanUtility.Tests
 {
@@ -130,5 +132,17 @@ namespace Sony.SDScanUtility.Tests
             }
         }
 
+        [Fact]
+        public void AFullLogIsMovedToTheBackupEvenWhenThereIsNoBackupYet()
+        {
+            string log = Path.Combine(CardImage.Folder, "log.txt");
+            string backup = Path.Combine(CardImage.Folder, "log.bk.txt");
+            File.WriteAllBytes(log, new byte[512 * 1024]);
+
+            typeof(TraceLib).GetMethod("FileBackup", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { log, backup });
+
+            Assert.False(File.Exists(log));
+            Assert.Equal(512 * 1024, new FileInfo(backup).Length);
+        }
     }
 }

@@ -52,7 +52,7 @@ namespace Sony.SDScanUtility
         {
             MMFSecurity = new System.IO.MemoryMappedFiles.MemoryMappedFileSecurity();
             MMFSecurity.AddAccessRule(new System.Security.AccessControl.AccessRule<MemoryMappedFileRights>(
-            "Everyone", MemoryMappedFileRights.FullControl, AccessControlType.Allow));
+            "Everyone", MemoryMappedFileRights.ReadWrite, AccessControlType.Allow));
             TraceLib.Debug($"MemoryMappedFileLib AddAccessRule OK.");
 
             MMFObject = System.IO.MemoryMappedFiles.MemoryMappedFile.CreateOrOpen(ServiceConfig.MappedFileName,

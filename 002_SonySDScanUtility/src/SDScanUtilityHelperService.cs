@@ -53,7 +53,7 @@ namespace Sony.SDScanUtility
             MMFLib = new MemoryMappedFileLib();
 
             MutexSecurity security = new MutexSecurity();
-            security.AddAccessRule(new MutexAccessRule("Everyone", MutexRights.FullControl, AccessControlType.Allow));
+            security.AddAccessRule(new MutexAccessRule("Everyone", MutexRights.Synchronize | MutexRights.Modify, AccessControlType.Allow));
             ServiceMutex = new Mutex(false, ServiceConfig.MutexName, out bool createdNew, security);
             TraceLib.Debug($"Mutex create OK. createdNew:{createdNew}");
 

@@ -196,7 +196,7 @@ namespace Sony.SDScanUtility
                 System.IO.Directory.CreateDirectory(dir);
                 System.Security.AccessControl.FileSystemAccessRule rule = new System.Security.AccessControl.FileSystemAccessRule(
                     new System.Security.Principal.NTAccount("everyone"),
-                    System.Security.AccessControl.FileSystemRights.FullControl,
+                    System.Security.AccessControl.FileSystemRights.ReadAndExecute,
                     System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit,
                     System.Security.AccessControl.PropagationFlags.None,
                     System.Security.AccessControl.AccessControlType.Allow);
@@ -222,7 +222,14 @@ namespace Sony.SDScanUtility
                 {
                     if (new System.IO.FileInfo(sourceFileName).Length >= MaxFileSize)
                     {
-                        System.IO.File.Replace(sourceFileName, destFileName, null);
+                        if (System.IO.File.Exists(destFileName))
+                        {
+                            System.IO.File.Replace(sourceFileName, destFileName, null);
+                        }
+                        else
+                        {
+                            System.IO.File.Move(sourceFileName, destFileName);
+                        }
                     }
                 }
             }
@@ -310,7 +317,7 @@ namespace Sony.SDScanUtility
         /// <param name="e">例外処理</param>
         public static void Trace(System.Exception e)
         {
-            Warn(e.Message + Environment.NewLine + e.StackTrace);
+            Trace(e.Message + Environment.NewLine + e.StackTrace);
         }
 
         #endregion
