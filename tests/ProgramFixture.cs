@@ -53,8 +53,12 @@ namespace Sony.SDScanUtility.Tests
         public MainForm OpenWindow(string drive)
         {
             MainFormController.Instance.CloseMainForm();
-            SettingUtil.CurrentSetting.User.Drive = drive;
-            SettingUtil.SaveSetting(SettingUtil.CurrentSetting);
+            OnUi(() =>
+            {
+                SettingUtil.CurrentSetting.User.Drive = drive;
+                SettingUtil.SaveSetting(SettingUtil.CurrentSetting);
+                return 0;
+            });
             MainFormController.Instance.ShowMainForm();
             Assert.True(CardImage.Until(() => MainFormController.Instance.GetStatus() == MainFormController.ShowStatus.Shown));
             return Window;

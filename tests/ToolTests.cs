@@ -64,7 +64,11 @@ namespace Sony.SDScanUtility.Tests
         [Fact]
         public void StartShowsTheCardsModelNameAndLifeStatus()
         {
+            program.OpenWindow("V");
+            program.Click("CloseButton");
             CardImage.Write('V', "CARD-64G", 10, 20, 95);
+            // The card's arrival is read in the background before the window opens again.
+            Assert.True(CardImage.Until(() => Shown.ModelName == "CARD-64G"));
             program.OpenWindow("V");
 
             program.Click("StartButton");
@@ -120,6 +124,7 @@ namespace Sony.SDScanUtility.Tests
             program.OpenWindow("R");
             program.Click("CloseButton");
             CardImage.Write('R', "FIRST", 0, 0, 100);
+            Assert.True(CardImage.Until(() => Shown.ModelName == "FIRST"));
             Thread.Sleep(1500);
             MediaInformationUtil.Instance.SetMediaInformationData(null);
 
