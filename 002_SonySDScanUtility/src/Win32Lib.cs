@@ -33,11 +33,7 @@ namespace Sony.SDScanUtility
             // エラーコードを自分で取得する。
             Win32LastError = Marshal.GetLastWin32Error();
 
-            if (returnCode == true)
-            {
-                string getVolumeName = retVolumeName.ToString().Substring(0, retVolumeName.ToString().Length - 1);
-            }
-            else
+            if (returnCode == false)
             {
                 TraceLib.Warn("SystemAPI GetVolumeNameForVolumeMountPoint Error : ", Win32LastError.ToString("X8"));
                 throw new SystemAPIException(ErrorReason.GetVolumeNameForVolumeMountPoint, Win32LastError);
@@ -47,12 +43,12 @@ namespace Sony.SDScanUtility
             try
             {
                 Win32LastError = 0;
-                HandleV = Win32Import.CreateFile(@drive, Win32Import.GENERIC_READ | Win32Import.GENERIC_WRITE, Win32Import.FILE_SHARE_READ | Win32Import.FILE_SHARE_WRITE, 0, Win32Import.OPEN_EXISTING, 0x20000000, 0);
+                HandleV = Win32Import.CreateFile(drive, Win32Import.GENERIC_READ | Win32Import.GENERIC_WRITE, Win32Import.FILE_SHARE_READ | Win32Import.FILE_SHARE_WRITE, 0, Win32Import.OPEN_EXISTING, 0x20000000, 0);
 
                 // エラーコードを自分で取得する。
                 Win32LastError = Marshal.GetLastWin32Error();
 
-                if (HandleV != IntPtr.Zero && ((IntPtr)(HandleV)).ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
+                if (HandleV != IntPtr.Zero && HandleV.ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
                 {
                     Win32LastError = 0;
                 }
@@ -78,7 +74,7 @@ namespace Sony.SDScanUtility
         /// </summary>
         protected void PhysicalDriveOpen()
         {
-            string FindPath = "" + "\\\\.\\" + "PhysicalDrive";
+            string FindPath = "\\\\.\\PhysicalDrive";
             string number = "";
             GetDriveNumverV(ref number);
             FindPath = FindPath + number;
@@ -87,12 +83,12 @@ namespace Sony.SDScanUtility
             try
             {
                 Win32LastError = 0;
-                HandleP = Win32Import.CreateFile(@FindPath, Win32Import.GENERIC_READ | Win32Import.GENERIC_WRITE, Win32Import.FILE_SHARE_READ | Win32Import.FILE_SHARE_WRITE, 0, Win32Import.OPEN_EXISTING, 0x20000000, 0);
+                HandleP = Win32Import.CreateFile(FindPath, Win32Import.GENERIC_READ | Win32Import.GENERIC_WRITE, Win32Import.FILE_SHARE_READ | Win32Import.FILE_SHARE_WRITE, 0, Win32Import.OPEN_EXISTING, 0x20000000, 0);
 
                 // エラーコードを自分で取得する。
                 Win32LastError = Marshal.GetLastWin32Error();
 
-                if (HandleP != IntPtr.Zero && ((IntPtr)(HandleP)).ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
+                if (HandleP != IntPtr.Zero && HandleP.ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
                 {
                     Win32LastError = 0;
                 }
@@ -177,7 +173,7 @@ namespace Sony.SDScanUtility
             Win32LastError = 0;
 
             // CloseHandle()
-            if (HandleV != IntPtr.Zero && ((IntPtr)(HandleV)).ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
+            if (HandleV != IntPtr.Zero && HandleV.ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
             {
                 returnCode = Win32Import.CloseHandle(HandleV);
             }
@@ -205,7 +201,7 @@ namespace Sony.SDScanUtility
             Win32LastError = 0;
 
             // CloseHandle()
-            if (HandleP != IntPtr.Zero && ((IntPtr)(HandleP)).ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
+            if (HandleP != IntPtr.Zero && HandleP.ToInt32() != Win32Import.INVALID_HANDLE_VALUE)
             {
                 returnCode = Win32Import.CloseHandle(HandleP);
             }
