@@ -110,12 +110,12 @@ namespace Sony.SDScanUtility
         /// <summary>
         /// ファイル名拡張子
         /// </summary>
-        private const string OutputFileNameExtension1 = ".txt";
+        private const string OutputFileNameExtension = ".txt";
 
         /// <summary>
         /// バックアップファイル名拡張子
         /// </summary>
-        private const string OutputFileNameExtension2 = ".bk.txt";
+        private const string BackupFileNameExtension = ".bk.txt";
 
         /// <summary>
         /// バックアップファイルの容量
@@ -149,16 +149,14 @@ namespace Sony.SDScanUtility
                     {
                         string directory = TraceLibConfing.OutputDirectory + Path.DirectorySeparatorChar + "SDScanUtility";
 
-                        string filename1 = directory + Path.DirectorySeparatorChar + OutputFileNamePRefix + TraceLibConfing.OutputFileNameSuffix + OutputFileNameExtension1;
-                        string filename2 = directory + Path.DirectorySeparatorChar + OutputFileNamePRefix + TraceLibConfing.OutputFileNameSuffix + OutputFileNameExtension2;
+                        string logFileName = directory + Path.DirectorySeparatorChar + OutputFileNamePRefix + TraceLibConfing.OutputFileNameSuffix + OutputFileNameExtension;
+                        string backupFileName = directory + Path.DirectorySeparatorChar + OutputFileNamePRefix + TraceLibConfing.OutputFileNameSuffix + BackupFileNameExtension;
 
-                        FileBackup(filename1, filename2);
-
-                        string LogFile = filename1;
+                        FileBackup(logFileName, backupFileName);
 
                         CreateDirectory(directory);
 
-                        System.Diagnostics.TextWriterTraceListener listener = new System.Diagnostics.TextWriterTraceListener(LogFile);
+                        System.Diagnostics.TextWriterTraceListener listener = new System.Diagnostics.TextWriterTraceListener(logFileName);
                         System.Diagnostics.Trace.Listeners.Add(listener);
                     }
 
@@ -267,10 +265,10 @@ namespace Sony.SDScanUtility
         private static void OutputInformation()
         {
             Info($"Application version    : {Application.ProductVersion}");
-            Info($"Application process    : {Environment.Is64BitProcess.ToString()}");
+            Info($"Application process    : {Environment.Is64BitProcess}");
             Info($"Windows Version        : {Environment.OSVersion}");
             Info($"Windows Service Pack   : {Environment.OSVersion.ServicePack}");
-            Info($"Windows Process        : {Environment.Is64BitOperatingSystem.ToString()}");
+            Info($"Windows Process        : {Environment.Is64BitOperatingSystem}");
             Info($".Net Framework version : {Environment.Version}");
         }
 
