@@ -144,7 +144,7 @@ namespace Sony.SDScanUtility
                 }
 
                 bool msgstatus = false;
-                if (!(ServiceRunning))
+                if (!ServiceRunning)
                 {
                     System.Threading.Thread.Sleep(MessageCheckInterval);
                     ServiceRunning = ServiceIF.Instance.IsServiceEnabled();
@@ -187,7 +187,7 @@ namespace Sony.SDScanUtility
                                 // within one second. Old still advances, so a chain of repeats
                                 // stays dropped, e.g. events at 0.0, 0.8 and 1.6 s keep only the
                                 // first.
-                                if (((data.CreatetionTime - old.CreatetionTime)).TotalSeconds <= 1 
+                                if ((data.CreatetionTime - old.CreatetionTime).TotalSeconds <= 1 
                                     && old.Drvie == data.Drvie && old.Insert == data.Insert) {
 
                                     old = new MessageData(data);

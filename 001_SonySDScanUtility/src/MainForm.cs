@@ -354,11 +354,8 @@ namespace Sony.SDScanUtility
         /// </summary>
         private void SetPositionAndSize()
         {
-            int x = 0;      // スタート位置
-            int y = 0;      // スタート位置
-
-            x = 22;
-            y = MainMenuStrip.Bottom + 22;
+            int x = 22;      // スタート位置
+            int y = MainMenuStrip.Bottom + 22;      // スタート位置
 
             // The content width is at least MainFormWidth, and grows when the auto-sized checkbox
             // text is longer.
@@ -517,7 +514,7 @@ namespace Sony.SDScanUtility
             updateMenu.DropDownItems.Add(new ToolStripSeparator());
 
             ToolStripMenuItem autoupdateItem = new ToolStripMenuItem();
-            autoupdateItem.Text = Sony.SDScanUtility.MultilingualResource.MultilingualResource.Menu_AutoUpdateCheckSetting;
+            autoupdateItem.Text = MultilingualResource.MultilingualResource.Menu_AutoUpdateCheckSetting;
             autoupdateItem.Checked = SettingUtil.CurrentSetting.User.AutoUpdateCheck;
             autoupdateItem.CheckOnClick = true;
             autoupdateItem.Click += new EventHandler(autoupdateMenuItem_Click);
@@ -572,21 +569,18 @@ namespace Sony.SDScanUtility
                         isTaget = true;
                         // Shown as the letter plus ":" to match real entries, where "C:\" is
                         // trimmed to "C:".
-                        var info1 = new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive);
-                        DriveListComboBox.Items.Add(info1);
+                        DriveListComboBox.Items.Add(new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive));
                     }
                 }
 
-                var info2 = new ComboBoxItem(drive.Name.TrimEnd(new char[] { '\\' }), drive.Name[0].ToString());
-                DriveListComboBox.Items.Add(info2);
+                DriveListComboBox.Items.Add(new ComboBoxItem(drive.Name.TrimEnd(new char[] { '\\' }), drive.Name[0].ToString()));
             }
 
             // Reached when no listed drive has a higher letter, so the saved letter goes at the
             // end.
             if (SettingUtil.CurrentSetting.User.Drive != string.Empty && !isTaget)
             {
-                var info3 = new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive);
-                DriveListComboBox.Items.Add(info3);
+                DriveListComboBox.Items.Add(new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive));
             }
         }
 
@@ -710,8 +704,7 @@ namespace Sony.SDScanUtility
                     else if (SettingUtil.CurrentSetting.User.Drive[0] < drive.Name[0])
                     {
                         isTaget = true;
-                        var info3 = new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive);
-                        DriveListComboBox.Items.Add(info3);
+                        DriveListComboBox.Items.Add(new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive));
                         selectedIndex = index;
                         index++;
                     }
@@ -731,8 +724,7 @@ namespace Sony.SDScanUtility
 
             if (SettingUtil.CurrentSetting.User.Drive != string.Empty && !isTaget)
             {
-                var info = new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive);
-                DriveListComboBox.Items.Add(info);
+                DriveListComboBox.Items.Add(new ComboBoxItem(SettingUtil.CurrentSetting.User.Drive + ":", SettingUtil.CurrentSetting.User.Drive));
                 // Here index equals the number of real drives, which is the position of the entry
                 // just appended.
                 selectedIndex = index;
