@@ -4,7 +4,7 @@
 # Card images X.img are served from $SDSCAN_CARD_DIR (default ~/sdcards) by libkernel32.so; the tool also starts
 # the update server stand-in (stubs/update on 127.0.0.1:8765) for as long as it runs.
 root=$(cd "$(dirname "$0")/.." && pwd)
-helper="$root/002_SonySDScanUtility/bin/Debug/net48"
+helper="$root/SDScanUtilityHelper/bin/Debug/net48"
 export LD_LIBRARY_PATH="$root/stubs/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 export MONO_IOMAP=all
 export SDSCAN_CARD_DIR="${SDSCAN_CARD_DIR:-$HOME/sdcards}"
@@ -20,7 +20,7 @@ tool)
     python3 -m http.server 8765 --bind 127.0.0.1 --directory "$root/stubs/update" >/dev/null 2>&1 &
     server=$!
     trap 'kill $server' EXIT
-    mono "$root/001_SonySDScanUtility/bin/Debug/net48/SDScanUtility.exe"
+    mono "$root/SDScanUtility/bin/Debug/net48/SDScanUtility.exe"
     ;;
 *)
     echo "usage: $0 [tool|helper]" >&2
