@@ -4,16 +4,16 @@ namespace Sony.SDScanUtility
     {
         public static void Fill<T>(this T[] source, T value, int length = 0)
         {
-            int pos = length;
+            int endCount = length;
             // Zero selects the whole array; a negative length fills nothing.
-            if (pos == 0)
+            if (endCount == 0)
             {
-                pos = source.Length;
+                endCount = source.Length;
             }
 
             // A length above source.Length throws IndexOutOfRangeException once the existing slots
             // are filled.
-            for (int i = 0; i < pos; i++)
+            for (int i = 0; i < endCount; i++)
             {
                 source[i] = value;
             }
